@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using XNBase.Base.XNCore;
+using static XNBase.Base.XNCore;
 using XNBase.Files;
 
 namespace XNBase.Base

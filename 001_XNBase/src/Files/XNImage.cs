@@ -7,7 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using XNBase.Files.Tileset;
-using XNBase.Base.XNCore;
+using static XNBase.Base.XNCore;
 
 namespace XNBase.Files
 {
@@ -61,11 +61,25 @@ namespace XNBase.Files
             mHeight = height;
 		}
 
+        /// <summary>
+        /// Writes what LoadFromFile reads: the header fields, then data format 0 with four RGBA
+        /// bytes a pixel.
+        /// </summary>
         public void SaveToFile(XNStream data)
         {
-            XNTileset ts = new XNTileset();
-            
-            ts.GetChannel(0);            
+            data.write(mName ?? "");
+            data.write(mWidth);
+            data.write(mHeight);
+            data.write(0);
+            data.write(mPixelFormat);
+            data.write(4);
+            foreach (Color pixel in mColorData)
+            {
+                data.write(pixel.R);
+                data.write(pixel.G);
+                data.write(pixel.B);
+                data.write(pixel.A);
+            }
         }
 
         public void LoadFromTGAFile(string file)
@@ -271,8 +285,31 @@ namespace XNBase.Files
             return mColorData[y * mWidth + x];
         }
 
+        /// <summary>
+        /// Copies insertWidth x insertHeight pixels of image, from (sourceOffsetx, sourceOffsety)
+        /// on, into this image at (atx, aty). Pixels outside either image are left out, so their
+        /// places stay as they were (transparent in a new image).
+        /// </summary>
         public void InsertImage(XNImage image, int atx, int aty, int insertWidth, int insertHeight, int sourceOffsetx, int sourceOffsety)
         {
+            if (mColorData == null)
+                mColorData = new Color[mWidth * mHeight];
+
+            for (int y = 0; y < insertHeight; y++)
+            {
+                for (int x = 0; x < insertWidth; x++)
+                {
+                    int sourceX = sourceOffsetx + x;
+                    int sourceY = sourceOffsety + y;
+                    int targetX = atx + x;
+                    int targetY = aty + y;
+                    if (sourceX < 0 || sourceY < 0 || sourceX >= image.Width || sourceY >= image.Height ||
+                        targetX < 0 || targetY < 0 || targetX >= mWidth || targetY >= mHeight)
+                        continue;
+
+                    mColorData[targetY * mWidth + targetX] = image.ColorData[sourceY * image.Width + sourceX];
+                }
+            }
         }
 
         public float[] FloatData

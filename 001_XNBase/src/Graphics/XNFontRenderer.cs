@@ -7,7 +7,8 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using XNBase.Base.XNCore;
+using XNBase.Base;
+using static XNBase.Base.XNCore;
 using XNBase.Files;
 using Microsoft.Xna.Framework.Graphics.PackedVector;
 
@@ -219,6 +220,8 @@ namespace XNBase.Graphics
                 }
             }
 
+            // The trailing half of the last glyph.
+            pos.X += lastWidth;
             return pos;
 
         }

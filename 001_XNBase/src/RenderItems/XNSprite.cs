@@ -10,7 +10,7 @@ using XNBase.Files.Tileset;
 using XNBase.Graphics;
 using XNBase.Files;
 using XNBase.Base;
-using XNBase.Base.XNCore;
+using static XNBase.Base.XNCore;
 
 namespace XNBase.RenderItems
 {
@@ -167,7 +167,7 @@ namespace XNBase.RenderItems
                         {
                             // Ping-pong: step back inside the range and reverse, so the end frame
                             // is not shown twice in a row.
-                            mRenderingTile--;
+                            mRenderingTile -= 2;
                             mAnimDir *= -1;
                         }
                     }
@@ -187,10 +187,11 @@ namespace XNBase.RenderItems
                         {
                             mRenderingTile = mActiveTile;
                         }
-                            // Looping&Inverted
+                            // Looping&Inverted: the first frame is shown once, then the
+                            // direction turns.
                         else
                         {
-                            mRenderingTile++;
+                            mRenderingTile = mActiveTile;
                             mAnimDir *= -1;
                         }
                     }

@@ -1,12 +1,10 @@
 using System;
 using System.Linq;
-using XNBase.Main;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework;
 using XNBase.Graphics;
 using XNBase.RenderItems;
 using Microsoft.Xna.Framework.Input;
-using XNBase.Interfaces;
 using XNBase.Base;
 
 namespace WaterSim.Objects
@@ -815,9 +813,10 @@ namespace WaterSim.Objects
                 if (mShowAll)
                 {
                     // In the four-panel view the ink is drawn in the top-right quarter. This
-                    // remaps that quarter's 0.5..1 range onto 0..1, so 0.75 becomes 0.5. With
-                    // ShowAll off, the value is stored unchanged.
-                    mInkPos = new Vector2((value.X - 0.5f) * 2, (value.Y - 0.5f) * 2);
+                    // remaps that quarter (X 0.5..1, Y 0..0.5 from the top) onto 0..1, so
+                    // (0.75, 0.25) becomes (0.5, 0.5). With ShowAll off, the value is stored
+                    // unchanged.
+                    mInkPos = new Vector2((value.X - 0.5f) * 2, value.Y * 2);
                 }
                 else
                 {

@@ -130,7 +130,7 @@ namespace XNBase.Files.Tileset
 
             // Example: a 64x64 image with visible pixels from x 10 to 29 and y 5 to 44 gives a
             // 20x40 image with its source area starting at (10, 5).
-            XNImage tmpImage = new XNImage(mWidth, mHeight);
+            XNImage tmpImage = new XNImage(height, width);
             tmpImage.InsertImage(mImages[index], 0, 0, height, width, minX, minY);
             
             mImages[index] = null;
@@ -251,8 +251,8 @@ namespace XNBase.Files.Tileset
 
         /// <summary>
         /// For each channel the file is built as directory, channel path prefix, base name, channel
-        /// suffix, extension. Example: "tiles\grass.tga" with prefix "n" and suffix "_n" gives
-        /// "tiles\n\grass_n.tga".
+        /// suffix, extension, joined with the platform's separator. Example: "tiles/grass.tga" with
+        /// prefix "n" and suffix "_n" gives "tiles/n/grass_n.tga".
         /// </summary>
         public void LoadFromSources(String source)
         {
@@ -268,7 +268,7 @@ namespace XNBase.Files.Tileset
 
             for (int i = 0; i < mImages.Length; i++)
             {
-                string filename = path + '\\' + mParent.GetChannel(i).Pathprefix + '\\';
+                string filename = path + Path.DirectorySeparatorChar + mParent.GetChannel(i).Pathprefix + Path.DirectorySeparatorChar;
                 filename += basename;
                 filename += mParent.GetChannel(i).Suffix;
                 filename = filename + extension;

@@ -1,0 +1,45 @@
+// Draws a sub-rectangle (xMinCoord..xMaxCoord) of a texture on a quad of size xSize (sprites, glyphs).
+
+texture xTexture;
+float4 xColor;
+float2 xMinCoord;
+float2 xMaxCoord;
+float2 xSize;
+float4x4 xWorldViewProj;
+
+sampler TextureSampler = sampler_state { Texture = <xTexture>; MinFilter = Linear; MagFilter = Linear; MipFilter = None; AddressU = Clamp; AddressV = Clamp; };
+
+struct VSInput
+{
+    float3 Position : POSITION0;
+    float4 Color : TEXCOORD0;
+    float2 TexCoord : TEXCOORD1;
+};
+
+struct VSOutput
+{
+    float4 Position : POSITION0;
+    float2 TexCoord : TEXCOORD0;
+};
+
+VSOutput VS(VSInput input)
+{
+    VSOutput output;
+    output.Position = mul(float4(input.Position.xy * xSize, input.Position.z, 1), xWorldViewProj);
+    output.TexCoord = lerp(xMinCoord, xMaxCoord, input.TexCoord);
+    return output;
+}
+
+float4 PS(float2 uv : TEXCOORD0) : COLOR0
+{
+    return tex2D(TextureSampler, uv) * xColor;
+}
+
+technique Tile
+{
+    pass P0
+    {
+        VertexShader = compile vs_3_0 VS();
+        PixelShader = compile ps_3_0 PS();
+    }
+}
