@@ -75,8 +75,13 @@ namespace Microsoft.Xna.Framework.Input
                 return new KeyboardState(new HashSet<Keys>(sPressedKeys));
         }
 
+        /// <summary>
+        /// A new game starts with no key down.
+        /// </summary>
         internal static void Listen()
         {
+            lock (sPressedKeys)
+                sPressedKeys.Clear();
             if (sFilter != null)
                 return;
             sFilter = new KeyFilter();
