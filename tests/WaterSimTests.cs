@@ -48,6 +48,8 @@ namespace WaterSim.Tests
                     Assert.Equal("Content/", water.Pathes.MediaPath);
                     Assert.Equal(800, water.BackBufferWidth);
                     Assert.Equal(600, water.BackBufferHeight);
+                    Assert.Equal(window.mRenderPanel.Handle, water.GraphicsDevice.PresentationParameters.DeviceWindowHandle);
+                    Assert.Equal(window.mRenderPanel.Handle, Microsoft.Xna.Framework.Input.Mouse.WindowHandle);
                     Assert.Equal(15, water.Effects.Count);
                     Assert.Same(water.Effects["shaders/Tile"], water.FontRenderer.Effect);
                 }
