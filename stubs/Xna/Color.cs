@@ -6,10 +6,10 @@ namespace Microsoft.Xna.Framework.Graphics
     /// </summary>
     public struct Color
     {
-        private byte mR;
-        private byte mG;
-        private byte mB;
-        private byte mA;
+        private readonly byte mR;
+        private readonly byte mG;
+        private readonly byte mB;
+        private readonly byte mA;
 
         public Color(byte r, byte g, byte b, byte a)
         {
@@ -22,25 +22,21 @@ namespace Microsoft.Xna.Framework.Graphics
         public byte R
         {
             get { return mR; }
-            set { mR = value; }
         }
 
         public byte G
         {
             get { return mG; }
-            set { mG = value; }
         }
 
         public byte B
         {
             get { return mB; }
-            set { mB = value; }
         }
 
         public byte A
         {
             get { return mA; }
-            set { mA = value; }
         }
 
         public static Color Black

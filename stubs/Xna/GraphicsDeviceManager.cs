@@ -56,7 +56,7 @@ namespace Microsoft.Xna.Framework
             game.mGraphicsDeviceManager = this;
         }
 
-        public GraphicsDevice GraphicsDevice
+        internal GraphicsDevice GraphicsDevice
         {
             get { return mDevice; }
         }

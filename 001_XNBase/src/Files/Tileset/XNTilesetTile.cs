@@ -123,8 +123,8 @@ namespace XNBase.Files.Tileset
                 return;
 
             // The names are swapped: height holds the cropped width and width holds the cropped
-            // height; the values are assigned back in the same swapped order, so the result stays
-            // consistent.
+            // height; the new image and the tile size take them in the same swapped order, so the
+            // result stays consistent.
             int height = maxX - minX + 1;
             int width = maxY - minY + 1;
 
