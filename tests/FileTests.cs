@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -164,7 +165,7 @@ namespace WaterSim.Tests
 
         private static byte[] Join(params byte[][] parts)
         {
-            return System.Linq.Enumerable.ToArray(System.Linq.Enumerable.SelectMany(parts, p => p));
+            return parts.SelectMany(p => p).ToArray();
         }
 
         private static XNImage Load(string path)

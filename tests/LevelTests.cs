@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Microsoft.Xna.Framework;
 using XNBase.Base;
 using XNBase.Files;
@@ -52,8 +53,7 @@ namespace WaterSim.Tests
     public class LevelTests
     {
         /// <summary>
-        /// A media folder holding WaterSim's shaders and a one-tile tileset whose tile is
-        /// 64 x 32 pixels.
+        /// A media folder holding WaterSim's shaders.
         /// </summary>
         private static string Media()
         {
@@ -64,6 +64,9 @@ namespace WaterSim.Tests
             return media;
         }
 
+        /// <summary>
+        /// A saved and reloaded one-tile tileset whose tile is 64 x 32 pixels.
+        /// </summary>
         private static XNTileset Tileset(string media)
         {
             XNTileset tileset = new XNTileset();
@@ -82,16 +85,9 @@ namespace WaterSim.Tests
         {
             Crate crate = new Crate();
             crate.Weight = weight;
-            crate.Sprite = new XNSprite(Single(level));
+            crate.Sprite = new XNSprite(level.Tilesets.Values.First());
             crate.Sprite.Position = new Vector2(x, 0);
             return crate;
-        }
-
-        private static XNTileset Single(XNLevel level)
-        {
-            foreach (XNTileset tileset in level.Tilesets.Values)
-                return tileset;
-            return null;
         }
 
         [Fact]
@@ -109,14 +105,14 @@ namespace WaterSim.Tests
                 iface.LoadFromFile(media + "crate.data");
                 level.ObjectInterfaces.Add(media + "crate.data", iface);
                 level.Layers.Add(new XNLayer("front", level));
-                level.AddSprite(Single(level), 0, 0, new Vector2(2, 1));
+                level.AddSprite(level.Tilesets.Values.First(), 0, 0, new Vector2(2, 1));
                 level.Layers[0].Objects.Add(CrateAt(level, 0, 7));
                 level.SaveToFile(media + "forest.level");
 
                 CrateLevel loaded = new CrateLevel();
                 loaded.LoadFromFile(media + "forest.level");
 
-                Assert.Equal(64, Single(loaded).Tiles[0].Width);
+                Assert.Equal(64, loaded.Tilesets.Values.First().Tiles[0].Width);
                 Assert.Equal("shaders/Tile", Assert.Single(loaded.Effects.Keys));
                 Assert.Equal("Crate", loaded.ObjectInterfaces[media + "crate.data"].Class);
                 XNLayer layer = Assert.Single(loaded.Layers);
@@ -125,7 +121,7 @@ namespace WaterSim.Tests
                 Assert.Equal(new Vector2(2, 1), sprite.Position);
                 // AddSprite sizes the sprite at 32 pixels a unit.
                 Assert.Equal(new Vector2(2, 1), sprite.Size);
-                Assert.Same(Single(loaded), sprite.Tileset);
+                Assert.Same(loaded.Tilesets.Values.First(), sprite.Tileset);
                 Assert.Same(loaded.Effects["shaders/Tile"], sprite.Effect);
                 Assert.Equal(7, Assert.IsType<Crate>(Assert.Single(layer.Objects)).Weight);
                 return true;
@@ -143,7 +139,7 @@ namespace WaterSim.Tests
                 level.Effects.Add("shaders/Tile", new XNEffect("shaders/Tile"));
                 XNLayer layer = new XNLayer("play", level);
                 level.Layers.Add(layer);
-                level.AddSprite(Single(level), 0, 0, new Vector2(-3, 0));
+                level.AddSprite(level.Tilesets.Values.First(), 0, 0, new Vector2(-3, 0));
                 Crate near = CrateAt(level, 0, 1);
                 Crate edge = CrateAt(level, 4, 1);
                 Crate far = CrateAt(level, 100, 1);

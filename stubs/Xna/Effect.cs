@@ -74,16 +74,8 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class EffectPass
     {
-        private readonly string mName;
-
-        internal EffectPass(string name)
+        internal EffectPass()
         {
-            mName = name;
-        }
-
-        internal string Name
-        {
-            get { return mName; }
         }
 
         public void Begin()
@@ -117,17 +109,10 @@ namespace Microsoft.Xna.Framework.Graphics
 
     public class EffectTechnique
     {
-        private readonly string mName;
         private readonly EffectPassCollection mPasses = new EffectPassCollection();
 
-        internal EffectTechnique(string name)
+        internal EffectTechnique()
         {
-            mName = name;
-        }
-
-        internal string Name
-        {
-            get { return mName; }
         }
 
         public EffectPassCollection Passes
@@ -187,13 +172,8 @@ namespace Microsoft.Xna.Framework.Graphics
         {
             foreach (EffectParameter parameter in cloneSource.mParameters.All)
                 mParameters.Add(new EffectParameter(parameter.Name, parameter.Value));
-
-            if (cloneSource.mCurrentTechnique != null)
-            {
-                mCurrentTechnique = new EffectTechnique(cloneSource.mCurrentTechnique.Name);
-                for (int i = 0; i < cloneSource.mCurrentTechnique.Passes.Count; i++)
-                    mCurrentTechnique.Passes.Add(new EffectPass(cloneSource.mCurrentTechnique.Passes[i].Name));
-            }
+            // Techniques and passes hold no state, so the clone shares them.
+            mCurrentTechnique = cloneSource.mCurrentTechnique;
         }
 
         public EffectParameterCollection Parameters
@@ -231,9 +211,9 @@ namespace Microsoft.Xna.Framework.Graphics
             {
                 if (mCurrentTechnique != null)
                     return;
-                mCurrentTechnique = new EffectTechnique(Regex.Match(head, @"^technique\w*\s+(\w+)").Groups[1].Value);
-                foreach (Match pass in Regex.Matches(body, @"\bpass\s+(\w+)\s*\{"))
-                    mCurrentTechnique.Passes.Add(new EffectPass(pass.Groups[1].Value));
+                mCurrentTechnique = new EffectTechnique();
+                foreach (Match pass in Regex.Matches(body, @"\bpass\s+\w+\s*\{"))
+                    mCurrentTechnique.Passes.Add(new EffectPass());
             }
             else if (head.Contains("="))
             {

@@ -95,33 +95,20 @@ namespace Microsoft.Xna.Framework.Graphics
         TextureCoordinate
     }
 
+    /// <summary>
+    /// Describes one part of a vertex; nothing here reads it back.
+    /// </summary>
     public struct VertexElement
     {
-        private readonly short mStream;
-        private readonly short mOffset;
-        private readonly VertexElementFormat mElementFormat;
-        private readonly VertexElementMethod mElementMethod;
-        private readonly VertexElementUsage mElementUsage;
-        private readonly byte mUsageIndex;
-
         public VertexElement(short stream, short offset, VertexElementFormat elementFormat, VertexElementMethod elementMethod, VertexElementUsage elementUsage, byte usageIndex)
         {
-            mStream = stream;
-            mOffset = offset;
-            mElementFormat = elementFormat;
-            mElementMethod = elementMethod;
-            mElementUsage = elementUsage;
-            mUsageIndex = usageIndex;
         }
     }
 
     public class VertexDeclaration
     {
-        private readonly VertexElement[] mElements;
-
         public VertexDeclaration(GraphicsDevice graphicsDevice, VertexElement[] elements)
         {
-            mElements = elements;
         }
     }
 }

@@ -9,18 +9,17 @@ namespace XNBase.Files.Tileset
     /// </summary>
     public class XNTilesetChannel
     {
-        private XNTileset mParent;
-        private int mIndex;
         private String mName = "";
         private String mPathprefix = "";
         private String mSuffix = "";
         private XNImage mImage;
         private Texture2D mTexture;
 
+        /// <summary>
+        /// The tileset makes its channels with their parent and index, which nothing here needs.
+        /// </summary>
         public XNTilesetChannel(XNTileset parent, int index)
         {
-            mParent = parent;
-            mIndex = index;
         }
 
         /// <summary>
