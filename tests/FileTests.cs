@@ -180,8 +180,9 @@ namespace WaterSim.Tests
         {
             string folder = Files.Temp();
             byte[] raw = Join(sRed, sGreen, sBlue, sWhite);
-            XNImage topDown = Load(Files.Tga(folder + "top.tga", 2, 2, 2, 0, raw));
-            XNImage bottomUp = Load(Files.Tga(folder + "bottom.tga", 2, 2, 2, 8, raw));
+            // Bit 5 of the descriptor (0x20) set means top-down; 0x08 and 0x00 are bottom-up.
+            XNImage topDown = Load(Files.Tga(folder + "top.tga", 2, 2, 2, 0x28, raw));
+            XNImage bottomUp = Load(Files.Tga(folder + "bottom.tga", 2, 2, 2, 0, raw));
 
             Assert.Equal(2, topDown.Width);
             Assert.Equal(new Color(255, 0, 0, 255), topDown.GetPixel(0, 0));
@@ -192,7 +193,7 @@ namespace WaterSim.Tests
 
             // A run of three blue pixels (0x82), then a raw packet of one white pixel (0x00).
             byte[] packets = Join(new byte[] { 0x82 }, sBlue, new byte[] { 0x00 }, sWhite);
-            XNImage rle = Load(Files.Tga(folder + "rle.tga", 2, 2, 10, 0, packets));
+            XNImage rle = Load(Files.Tga(folder + "rle.tga", 2, 2, 10, 0x28, packets));
             XNImage rleBottomUp = Load(Files.Tga(folder + "rle-bottom.tga", 2, 2, 10, 8, packets));
 
             Assert.Equal(new Color(0, 0, 255, 255), rle.GetPixel(0, 0));
@@ -205,7 +206,7 @@ namespace WaterSim.Tests
         [Fact]
         public void InsertImageCopiesARegionAndLeavesOutWhatLiesOutside()
         {
-            XNImage source = Load(Files.Tga(Files.Temp() + "source.tga", 2, 2, 2, 0, Join(sRed, sGreen, sBlue, sWhite)));
+            XNImage source = Load(Files.Tga(Files.Temp() + "source.tga", 2, 2, 2, 0x20, Join(sRed, sGreen, sBlue, sWhite)));
             XNImage target = new XNImage(3, 2);
 
             target.InsertImage(source, 1, 0, 2, 2, 1, 0);

@@ -16,20 +16,21 @@ namespace WaterSim.Tests
     public class SpriteTests
     {
         /// <summary>
-        /// A tileset of four 4 x 4 tiles, told apart by ImageInfo.Min.X (0, 0.1, 0.2, 0.3), over
-        /// a channel image whose left half is opaque; a sprite of size 2 on tile 0 at the origin.
+        /// A tileset of four 4 x 4 tiles side by side, told apart by ImageInfo.Min.X (0, 0.25, 0.5,
+        /// 0.75), over a 16 x 4 channel image opaque at x 2..5, y 0..1: the top right quarter of
+        /// tile 0 and the top left of tile 1; a sprite of size 2 on tile 0 at the origin.
         /// </summary>
         private static XNSprite Sprite(float speed, int animationType)
         {
             XNTileset tileset = new XNTileset();
-            tileset.Channels[0].Image = TilesetTests.Image(Files.Temp() + "sprite.tga", 4, 4, 0, 0, 1, 3);
+            tileset.Channels[0].Image = TilesetTests.Image(Files.Temp() + "sprite.tga", 16, 4, 2, 0, 5, 1);
             for (int i = 0; i < 4; i++)
             {
                 XNTilesetTile tile = new XNTilesetTile(tileset, i);
                 tile.Width = 4;
                 tile.Height = 4;
                 tile.Center = new Vector2(0.5f, 0.5f);
-                tile.ImageInfo = new ImageInfo { Min = new Vector2(i / 10f, 0), Max = new Vector2(1, 1) };
+                tile.ImageInfo = new ImageInfo { Min = new Vector2(i / 4f, 1), Max = new Vector2(1, 1) };
                 tile.Animation = new Animation { AnimationType = animationType, Speed = speed, Tiles = 3 };
                 tileset.Tiles.Add(tile);
             }
@@ -59,7 +60,7 @@ namespace WaterSim.Tests
                 atFrame(sprite, shown.Count);
                 sprite.Update();
                 sprite.Draw(0);
-                shown.Add((int)Math.Round(sprite.Effect.Parameters["xMinCoord"].GetValueVector2().X * 10));
+                shown.Add((int)Math.Round(sprite.Effect.Parameters["xMinCoord"].GetValueVector2().X * 4));
                 return shown.Count == frames;
             });
             return shown;
@@ -71,7 +72,7 @@ namespace WaterSim.Tests
             Action<XNSprite, int> none = (sprite, frame) => { };
             Assert.Equal(new[] { 1, 2, 2, 2 }, Play(1000, 0, false, 4, none));
             Assert.Equal(new[] { 1, 2, 0, 1, 2, 0 }, Play(1000, 1, true, 6, none));
-            Assert.Equal(new[] { 1, 2, 1, 0, 1, 2, 1, 0 }, Play(1000, 0, true, 8, none));
+            Assert.Equal(new[] { 1, 2, 1, 0, 1, 2, 1, 0 }, Play(1000, 2, true, 8, none));
             Assert.Equal(new[] { 0, 0, 0 }, Play(0.001f, 1, true, 3, none));
 
             Action<XNSprite, int> pauseThenStop = (sprite, frame) =>
@@ -96,14 +97,26 @@ namespace WaterSim.Tests
                 Assert.True(sprite.Intersect(new Vector2(0.9f, 0.9f)));
                 Assert.False(sprite.Intersect(new Vector2(1.2f, 0)));
 
-                // Left half of the tile is opaque.
-                Assert.True(sprite.IntersectPP(new Vector2(-0.5f, 0)));
-                Assert.False(sprite.IntersectPP(new Vector2(0.5f, 0)));
+                // Pixels are read from the tile's own area of the channel image.
+                Assert.True(sprite.IntersectPP(new Vector2(0.5f, 0.5f)));
+                Assert.False(sprite.IntersectPP(new Vector2(-0.5f, 0.5f)));
+                Assert.False(sprite.IntersectPP(new Vector2(0.5f, -0.5f)));
                 Assert.False(sprite.IntersectPP(new Vector2(-3, 0)));
+                sprite.ActiveTile = 1;
+                Assert.True(sprite.IntersectPP(new Vector2(-0.5f, 0.5f)));
+                Assert.False(sprite.IntersectPP(new Vector2(0.5f, 0.5f)));
 
                 sprite.Rotation = (float)Math.PI / 4;
                 Assert.True(sprite.Intersect(new Vector2(1.2f, 0)));
                 Assert.False(sprite.Intersect(new Vector2(0.9f, 0.9f)));
+
+                // The box covers the quad Draw draws, turned about the pivot: here the tile's top
+                // left corner, so a 4 x 2 sprite turned a quarter lies over x 0..2, y 0..4.
+                sprite.Tileset.Tiles[1].Center = new Vector2(0, 1);
+                sprite.Size = new Vector2(4, 2);
+                sprite.Rotation = (float)Math.PI / 2;
+                Assert.True(sprite.Intersect(new Vector2(1, 3.5f)));
+                Assert.False(sprite.Intersect(new Vector2(2.5f, -2)));
                 return true;
             });
         }
@@ -124,7 +137,7 @@ namespace WaterSim.Tests
 
                 EffectParameterCollection parameters = sprite.Effect.Parameters;
                 Assert.Same(sprite.Tileset.Channels[0].Texture, parameters["xTexture"].GetValueTexture2D());
-                Assert.Equal(new Vector2(0.2f, 0), parameters["xMinCoord"].GetValueVector2());
+                Assert.Equal(new Vector2(0.5f, 1), parameters["xMinCoord"].GetValueVector2());
                 Assert.Equal(new Vector2(1, 1), parameters["xMaxCoord"].GetValueVector2());
                 Assert.Equal(new Vector2(2, 2), parameters["xSize"].GetValueVector2());
                 Assert.Equal(sprite.Color, parameters["xColor"].GetValueVector4());

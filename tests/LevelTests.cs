@@ -65,9 +65,10 @@ namespace WaterSim.Tests
         }
 
         /// <summary>
-        /// A saved and reloaded one-tile tileset whose tile is 64 x 32 pixels.
+        /// A saved and reloaded one-tile tileset whose tile is 64 x 32 pixels, with its pivot at
+        /// center.
         /// </summary>
-        private static XNTileset Tileset(string media)
+        private static XNTileset Tileset(string media, Vector2 center)
         {
             XNTileset tileset = new XNTileset();
             tileset.Channels[0].Image = TilesetTests.Image(media + "forest.tga", 2, 2, 0, 0, 1, 1);
@@ -75,7 +76,7 @@ namespace WaterSim.Tests
             tile.Name = "tree";
             tile.Width = 64;
             tile.Height = 32;
-            tile.Center = new Vector2(0.5f, 0.5f);
+            tile.Center = center;
             tileset.Tiles.Add(tile);
             tileset.SaveToFile("forest.tileset");
             return new XNTileset(media + "forest.tileset");
@@ -99,7 +100,7 @@ namespace WaterSim.Tests
             TestCore.Run(media, core =>
             {
                 XNLevel level = new XNLevel();
-                level.Tilesets.Add(media + "forest.tileset", Tileset(media));
+                level.Tilesets.Add(media + "forest.tileset", Tileset(media, new Vector2(0, 1)));
                 level.Effects.Add("shaders/Tile", new XNEffect("shaders/Tile"));
                 XNObjectInterface iface = new XNObjectInterface();
                 iface.LoadFromFile(media + "crate.data");
@@ -124,6 +125,13 @@ namespace WaterSim.Tests
                 Assert.Same(loaded.Tilesets.Values.First(), sprite.Tileset);
                 Assert.Same(loaded.Effects["shaders/Tile"], sprite.Effect);
                 Assert.Equal(7, Assert.IsType<Crate>(Assert.Single(layer.Objects)).Weight);
+                // The pivot (0, 1) is the tile's top left corner, so the box lies at x 2..4, y 0..1,
+                // after loading as after AddSprite.
+                foreach (XNLayer picked in new[] { level.Layers[0], layer })
+                {
+                    Assert.Same(picked.Sprites[0], picked.GetSpriteAtPos(new Vector2(3.5f, 0.25f)));
+                    Assert.Null(picked.GetSpriteAtPos(new Vector2(1.5f, 1.25f)));
+                }
                 return true;
             });
         }
@@ -135,7 +143,7 @@ namespace WaterSim.Tests
             TestCore.Run(media, core =>
             {
                 XNLevel level = new XNLevel();
-                level.Tilesets.Add(media + "forest.tileset", Tileset(media));
+                level.Tilesets.Add(media + "forest.tileset", Tileset(media, new Vector2(0.5f, 0.5f)));
                 level.Effects.Add("shaders/Tile", new XNEffect("shaders/Tile"));
                 XNLayer layer = new XNLayer("play", level);
                 level.Layers.Add(layer);

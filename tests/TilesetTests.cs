@@ -29,7 +29,7 @@ namespace WaterSim.Tests
                 }
             }
             XNImage image = new XNImage();
-            image.LoadFromTGAFile(Files.Tga(path, width, height, 2, 0, pixels));
+            image.LoadFromTGAFile(Files.Tga(path, width, height, 2, 0x20, pixels));
             return image;
         }
 

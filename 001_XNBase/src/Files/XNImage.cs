@@ -116,9 +116,9 @@ namespace XNBase.Files
             filestream.read(out bitsPerPixel);
             byte imageDescriptor;
             filestream.read(out imageDescriptor);
-            // Any nonzero descriptor counts as inverted: rows are stored bottom-up and are placed
+            // Bit 5 of the descriptor clear means rows are stored bottom-up; they are placed
             // flipped so row 0 is the top.
-            bool inverted = (imageDescriptor != 0) ? true : false;
+            bool inverted = ((imageDescriptor & 0x20) == 0) ? true : false;
 
             mWidth = Math.Max((int)width, 0);
             mHeight = Math.Max((int)height, 0);

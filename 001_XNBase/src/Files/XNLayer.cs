@@ -112,6 +112,8 @@ namespace XNBase.Files
                 // The tileset and effect names must already exist in the parent's tables when this
                 // layer is loaded.
                 sprite.Tileset = mParent.Tilesets[tilesetName];
+                // The box needs the tile's pivot, which was unknown when Position and Size were set.
+                sprite.UpdateBounds();
 
                 string effectName = "";
                 data.read(out effectName);

@@ -183,7 +183,7 @@ namespace XNBase.RenderItems
                             mRenderingTile = mActiveTile;
                         }
                             // Looping&None
-                        else if (mTileset.Tiles[mActiveTile].Animation.AnimationType == 2)
+                        else if (mTileset.Tiles[mActiveTile].Animation.AnimationType == 1)
                         {
                             mRenderingTile = mActiveTile;
                         }
@@ -250,7 +250,7 @@ namespace XNBase.RenderItems
                     minCoord.Y = 0;
 
                 Vector2 minPixel = new Vector2(minCoord.X * mTileset.Tiles[mRenderingTile].Width, minCoord.Y * mTileset.Tiles[mRenderingTile].Height);
-                Vector2 minSprite = new Vector2(minPixel.X + mTileset.Tiles[mRenderingTile].ImageInfo.Min.X, minPixel.Y + mTileset.Tiles[mRenderingTile].ImageInfo.Min.Y);
+                Vector2 minSprite = new Vector2(minPixel.X + (float)Math.Floor(mTileset.Tiles[mRenderingTile].ImageInfo.Min.X * img.Width), minPixel.Y + (float)Math.Floor((1.0f - mTileset.Tiles[mRenderingTile].ImageInfo.Min.Y) * img.Height));
                 // Alpha above 5 counts as solid, so nearly transparent edge pixels do not register
                 // hits.
                 if (img.GetPixel((int)minSprite.X, (int)minSprite.Y).A > 5)
@@ -302,8 +302,11 @@ namespace XNBase.RenderItems
                 texCenter.X -= 0.5f;
                 texCenter.Y -= 0.5f;
                 texCenter = texCenter * mSize;
-                // Moves the box by the pivot offset so it covers the drawn quad and not the pivot.
-                mBoundingRect.Center = mPosition - texCenter;
+                // Moves the box by the rotated pivot offset, as Draw does, so it covers the drawn
+                // quad and not the pivot.
+                mBoundingRect.Center = mPosition - new Vector2(
+                    (float)Math.Cos(mRotation) * texCenter.X - (float)Math.Sin(mRotation) * texCenter.Y,
+                    (float)Math.Sin(mRotation) * texCenter.X + (float)Math.Cos(mRotation) * texCenter.Y);
             }
             else
             {
