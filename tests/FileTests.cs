@@ -175,6 +175,17 @@ namespace WaterSim.Tests
             return image;
         }
 
+        /// <summary>
+        /// A 2 x 2 top-down file of 24 bits a pixel, pixels given as BGR bytes.
+        /// </summary>
+        private static XNImage Load24(string path, byte imageType, params byte[] pixels)
+        {
+            byte[] file = File.ReadAllBytes(Files.Tga(path, 2, 2, imageType, 0x20, pixels));
+            file[16] = 24;
+            File.WriteAllBytes(path, file);
+            return Load(path);
+        }
+
         [Fact]
         public void ReadsRawAndRunLengthFilesTopDownAndBottomUp()
         {
@@ -201,6 +212,15 @@ namespace WaterSim.Tests
             Assert.Equal(new Color(255, 255, 255, 128), rle.GetPixel(1, 1));
             Assert.Equal(new Color(255, 255, 255, 128), rleBottomUp.GetPixel(1, 0));
             Assert.Equal(new Color(0, 0, 255, 255), rleBottomUp.GetPixel(1, 1));
+
+            // 24-bit pixels have three bytes and are opaque: red, green, blue, white.
+            XNImage rgb = Load24(folder + "rgb.tga", 2, 0, 0, 255, 0, 255, 0, 255, 0, 0, 255, 255, 255);
+            XNImage rgbRle = Load24(folder + "rgb-rle.tga", 10, 0x82, 255, 0, 0, 0x00, 255, 255, 255);
+
+            Assert.Equal(new Color(0, 255, 0, 255), rgb.GetPixel(1, 0));
+            Assert.Equal(new Color(255, 255, 255, 255), rgb.GetPixel(1, 1));
+            Assert.Equal(new Color(0, 0, 255, 255), rgbRle.GetPixel(0, 1));
+            Assert.Equal(new Color(255, 255, 255, 255), rgbRle.GetPixel(1, 1));
         }
 
         [Fact]
@@ -300,6 +320,8 @@ namespace WaterSim.Tests
             Assert.Equal(media + "here.txt", pathes.GetFilePath("here.txt"));
             Assert.Equal("", pathes.GetFilePath("gone.txt"));
             Assert.Equal("..\\x", XNPath.MakeRealtive("C:\\a\\x", "C:\\a\\b\\c"));
+            Assert.Equal("c\\d", XNPath.MakeRealtive("C:\\a\\b\\c\\d", "C:\\a\\b\\c"));
+            Assert.Equal("c", XNPath.MakeRealtive("C:\\a\\b\\c", "C:\\a\\b\\c"));
             Assert.Equal("a\\b", XNPath.Normalize("a/b"));
         }
 

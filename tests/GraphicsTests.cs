@@ -286,6 +286,11 @@ namespace WaterSim.Tests
                 XNRenderTargetManager.SetBackbuffer();
                 Assert.Null(bound());
 
+                XNRenderTargetManager three = new XNRenderTargetManager(3, 4, 4);
+                three.LoadContent();
+                three.SetActiveChannel(2);
+                Assert.Same(three.GetRenderTarget(2, 0), bound());
+
                 XNRenderTargetManager screenSized = new XNRenderTargetManager();
                 screenSized.LoadContent();
                 Assert.Equal(core.BackBufferHeight, screenSized.GetRenderTarget(1, 1).GetTexture().Height);

@@ -112,6 +112,22 @@ namespace WaterSim.Tests
                 tile.Textures[0].GetData(texels);
                 Assert.Equal(tile.Images[0].ColorData, texels);
                 Assert.Equal(3, tile.Textures[1].Height);
+
+                // An opaque normal source of the colour source's size is cut to the same area.
+                Image(media + "tiles/c/rock_c.tga", 4, 5, 1, 1, 2, 3);
+                Image(media + "tiles/n/rock.tga", 4, 5, 0, 0, 3, 4);
+                XNTilesetTile rock = new XNTilesetTile(tileset, 1);
+                rock.LoadFromSources(media + "tiles/rock.tga");
+                Assert.Equal(new Color(1, 1, 7, 255), rock.Images[1].GetPixel(0, 0));
+                Assert.Equal(new Color(2, 3, 7, 255), rock.Images[1].GetPixel(1, 2));
+                Assert.Equal(2, rock.Textures[1].Width);
+
+                // A source with no visible pixel keeps its size.
+                Image(media + "tiles/c/air_c.tga", 3, 2, 1, 1, 0, 0);
+                XNTilesetTile air = new XNTilesetTile(tileset, 2);
+                air.LoadFromSources(media + "tiles/air.tga");
+                Assert.Equal(3, air.Width);
+                Assert.Equal(2, air.Textures[0].Height);
                 return true;
             });
         }

@@ -12,6 +12,17 @@ namespace WaterSim.Tests
 {
     public class WaterSimTests
     {
+        /// <summary>
+        /// A second simulation beside the program's, whose velocity pair the test can see.
+        /// </summary>
+        private class ProbedWater : WaterSim.Objects.WaterObject
+        {
+            public XNRenderTargetManager Velocity
+            {
+                get { return mVelocityTex; }
+            }
+        }
+
         private static EffectParameter Parameter(WaterCore water, string effect, string name)
         {
             return water.Effects["shaders/" + effect].Parameters[name];
@@ -100,6 +111,47 @@ namespace WaterSim.Tests
             });
             XInput.Do("mouseup 1");
             Assert.NotEqual(colours[0], colours[9]);
+        }
+
+        [Fact]
+        public void APressOnAnotherControlOfTheWindowAddsNoInk()
+        {
+            Button button = new Button();
+            WaterRun.Run((water, window, frame) =>
+            {
+                if (frame == 1)
+                {
+                    button.Dock = DockStyle.Top;
+                    window.Controls.Add(button);
+                }
+                if (frame == 3)
+                {
+                    XInput.Do("mousemove --sync --window " + button.Handle + " 5 5");
+                    XInput.Do("mousedown 1");
+                }
+                Assert.Null(Parameter(water, "AddInk", "xOldInkTex").GetValueTexture2D());
+                return frame == 8;
+            });
+            XInput.Do("mouseup 1");
+        }
+
+        [Fact]
+        public void TheFirstStepIsTheDefaultStepAndVorticityIsCarriedIntoTheVelocity()
+        {
+            WaterRun.Run((water, window, frame) =>
+            {
+                ProbedWater probe = new ProbedWater();
+                probe.Draw(0);
+                Assert.Equal(0.056f, Parameter(water, "Advect", "xDt").GetValueSingle(), 4);
+
+                // The second vorticity pass draws into the active velocity target; the border
+                // pass must then copy it into the velocity that the next passes read.
+                Texture2D written = probe.Velocity.ActiveRenderTarget.GetTexture();
+                Parameter(water, "Copy", "xCopyTex").SetValue((Texture)null);
+                probe.ComputeVorticity();
+                Assert.Same(written, Parameter(water, "Copy", "xCopyTex").GetValueTexture2D());
+                return true;
+            });
         }
 
         [Fact]

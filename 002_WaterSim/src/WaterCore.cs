@@ -200,8 +200,9 @@ namespace WaterSim
             // gives 0.5.
             lPos = new Vector2(Mouse.GetState().X / (float)mRenderSurface.Width, Mouse.GetState().Y / (float)mRenderSurface.Height);
 
-            mWaterObject.AddInk = Mouse.GetState().LeftButton == ButtonState.Pressed;
-            mWaterObject.AddForceB = Mouse.GetState().RightButton == ButtonState.Pressed;
+            // Only a press that began on the render panel stirs the fluid.
+            mWaterObject.AddInk = mClickedOnRenderWindow && Mouse.GetState().LeftButton == ButtonState.Pressed;
+            mWaterObject.AddForceB = mClickedOnRenderWindow && Mouse.GetState().RightButton == ButtonState.Pressed;
             mWaterObject.InkPos =lPos;
 
             if (mInput.KeyGotPressed(Keys.K))

@@ -41,10 +41,11 @@ namespace XNBase.Base
                 }
 
                 mOldGamepadStates[i] = mGamepadStates[i];
-                // A pad that is not connected keeps its last read state, so held buttons stay down
-                // after a disconnect.
+                // A pad that is not connected reports no button down.
                 if (GamePad.GetCapabilities(playerIndex).IsConnected)
                     mGamepadStates[i] = GamePad.GetState(playerIndex);
+                else
+                    mGamepadStates[i] = new GamePadState();
             }
         }
 

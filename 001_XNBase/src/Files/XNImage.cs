@@ -85,98 +85,107 @@ namespace XNBase.Files
         public void LoadFromTGAFile(string file)
         {
             XNFileStream filestream = new XNFileStream(file, XNFileAccessMode.Read);
-            filestream.ByteOrdering = ByteOrdering.LittleEndian;
-            // Der Header besteht aus 18 Bytes, ID, Colormaptype, Image-type, starghinformationen der Colormap (5 Bytes)
-            // Wie auch, da keine vorhanden mit Typ 0, und dann Bildspezifikationen wie Width, Height, Bitsperpixel(-3Bytes), 
-            // Der Rest ist dann "Image", wobei nach weitreichender Einsicht, in den Header die ERstreckung des Imagequaders 
-            // in x und y Richtung der Ausdehung (von Kante zu Kante), die ID, der Colormaptype und der Imagetytpe interessieren
-            // alles andere kann amn ohne Weiteres wegräumen
-            byte id;
-            filestream.read(out id);
-            byte colorMapType;
-            filestream.read(out colorMapType);
-            byte imageType;
-            filestream.read(out imageType);
-
-            short colorMapFirstEntry;
-            filestream.read(out colorMapFirstEntry);
-            short colorMapLength;
-            filestream.read(out colorMapLength);
-            byte colorMapEntrySize;
-            filestream.read(out colorMapEntrySize);
-            short originX;
-            filestream.read(out originX);
-            short originY;
-            filestream.read(out originY);
-            short width; 
-            filestream.read(out width);
-            short height;
-            filestream.read(out height);
-            byte bitsPerPixel;
-            filestream.read(out bitsPerPixel);
-            byte imageDescriptor;
-            filestream.read(out imageDescriptor);
-            // Bit 5 of the descriptor clear means rows are stored bottom-up; they are placed
-            // flipped so row 0 is the top.
-            bool inverted = ((imageDescriptor & 0x20) == 0) ? true : false;
-
-            mWidth = Math.Max((int)width, 0);
-            mHeight = Math.Max((int)height, 0);
-            // The raw path below always steps 4 bytes per pixel, so only 32-bit BGRA data decodes
-            // correctly; a 24-bit file gives byte size 3*w*h.
-            mElementsPerPixel = bitsPerPixel / 8;
-            mByteSize = mWidth * mHeight * mElementsPerPixel;
-            mColorData = new Color[mWidth * mHeight];
-
-            // TGA image types 9 and above are run-length encoded.
-            if (imageType > 8)
+            try
             {
-                // RLE-Coded Data
-                LoadRLETGAData(filestream, inverted);
-            }
-            else
-            {
-                byte[] image;
-                filestream.read(out image, mByteSize);
-                // A truncated file fills only as many pixels as there are whole 4-byte groups; the
-                // rest stay default (transparent black).
-                int pixelCount = Math.Min(mColorData.Length, image.Length / 4);
+                filestream.ByteOrdering = ByteOrdering.LittleEndian;
+                // Der Header besteht aus 18 Bytes, ID, Colormaptype, Image-type, starghinformationen der Colormap (5 Bytes)
+                // Wie auch, da keine vorhanden mit Typ 0, und dann Bildspezifikationen wie Width, Height, Bitsperpixel(-3Bytes), 
+                // Der Rest ist dann "Image", wobei nach weitreichender Einsicht, in den Header die ERstreckung des Imagequaders 
+                // in x und y Richtung der Ausdehung (von Kante zu Kante), die ID, der Colormaptype und der Imagetytpe interessieren
+                // alles andere kann amn ohne Weiteres wegräumen
+                byte id;
+                filestream.read(out id);
+                byte colorMapType;
+                filestream.read(out colorMapType);
+                byte imageType;
+                filestream.read(out imageType);
 
-                if (!inverted)
+                short colorMapFirstEntry;
+                filestream.read(out colorMapFirstEntry);
+                short colorMapLength;
+                filestream.read(out colorMapLength);
+                byte colorMapEntrySize;
+                filestream.read(out colorMapEntrySize);
+                short originX;
+                filestream.read(out originX);
+                short originY;
+                filestream.read(out originY);
+                short width; 
+                filestream.read(out width);
+                short height;
+                filestream.read(out height);
+                byte bitsPerPixel;
+                filestream.read(out bitsPerPixel);
+                byte imageDescriptor;
+                filestream.read(out imageDescriptor);
+                // Bit 5 of the descriptor clear means rows are stored bottom-up; they are placed
+                // flipped so row 0 is the top.
+                bool inverted = ((imageDescriptor & 0x20) == 0) ? true : false;
+                // The image ID field, id bytes long, comes between the header and the pixels.
+                byte[] imageID;
+                filestream.read(out imageID, id);
+
+                mWidth = Math.Max((int)width, 0);
+                mHeight = Math.Max((int)height, 0);
+                // 4 bytes a pixel for 32-bit BGRA data, 3 for 24-bit BGR data, whose pixels are
+                // opaque.
+                mElementsPerPixel = bitsPerPixel / 8;
+                mByteSize = mWidth * mHeight * mElementsPerPixel;
+                mColorData = new Color[mWidth * mHeight];
+
+                // TGA image types 9 and above are run-length encoded.
+                if (imageType > 8)
                 {
-                    for (int k = 0; k < pixelCount; k++)
-                    {
-                        // TGA stores pixels as BGRA, so bytes 2, 1, 0 become R, G, B.
-                        mColorData[k] = new Color((byte)(image[k * 4 + 2]),
-                            (byte)(image[k * 4 + 1]),
-                            (byte)(image[k * 4 + 0]),
-                            (byte)(image[k * 4 + 3]));
-                    }
+                    // RLE-Coded Data
+                    LoadRLETGAData(filestream, inverted);
                 }
                 else
                 {
-                    int k = 0;
-                    for (int y = mHeight - 1; y >= 0 && k < pixelCount; y--)
+                    byte[] image;
+                    filestream.read(out image, mByteSize);
+                    // A truncated file fills only as many pixels as it holds whole pixels; the rest
+                    // stay default (transparent black).
+                    int pixelCount = Math.Min(mColorData.Length, image.Length / Math.Max(mElementsPerPixel, 3));
+
+                    if (!inverted)
                     {
-                        for (int x = 0; x < mWidth && k < pixelCount; x++)
+                        for (int k = 0; k < pixelCount; k++)
                         {
-                            mColorData[x + y * mWidth] = new Color((byte)(image[k * 4 + 2]),
-                                (byte)(image[k * 4 + 1]),
-                                (byte)(image[k * 4 + 0]),
-                                (byte)(image[k * 4 + 3]));
-                            k++;
+                            // TGA stores pixels as BGRA, so bytes 2, 1, 0 become R, G, B.
+                            mColorData[k] = new Color((byte)(image[k * mElementsPerPixel + 2]),
+                                (byte)(image[k * mElementsPerPixel + 1]),
+                                (byte)(image[k * mElementsPerPixel + 0]),
+                                mElementsPerPixel == 4 ? image[k * 4 + 3] : (byte)255);
                         }
                     }
-                }
-            }            
+                    else
+                    {
+                        int k = 0;
+                        for (int y = mHeight - 1; y >= 0 && k < pixelCount; y--)
+                        {
+                            for (int x = 0; x < mWidth && k < pixelCount; x++)
+                            {
+                                mColorData[x + y * mWidth] = new Color((byte)(image[k * mElementsPerPixel + 2]),
+                                    (byte)(image[k * mElementsPerPixel + 1]),
+                                    (byte)(image[k * mElementsPerPixel + 0]),
+                                    mElementsPerPixel == 4 ? image[k * 4 + 3] : (byte)255);
+                                k++;
+                            }
+                        }
+                    }
+                }            
+            }
+            finally
+            {
+                filestream.close();
+            }
         }
 
         private void LoadRLETGAData(XNStream data, bool invert)
         {
             byte[] ti;
-            // Reads the remainder as if the header were exactly 18 bytes, ignoring any ID field
-            // length.
-            data.read(out ti, Math.Max((int)data.Stream.Length - 18, 0));
+            // Reads the rest of the file, after the header and the image ID.
+            data.read(out ti, (int)(data.Stream.Length - data.Stream.Position));
 
             int pixLength = 0;
             int pos = 0;
@@ -190,7 +199,7 @@ namespace XNBase.Files
                     // one pixel 4 times.
                     int rep = (ti[pos] - 127);
                     pos++;
-                    if (pos + 3 >= ti.Length)
+                    if (pos + Math.Max(mElementsPerPixel, 3) > ti.Length)
                         break;
                     int repCounter = 0;
                     while (repCounter != rep && pixLength < colData.Length)
@@ -198,7 +207,7 @@ namespace XNBase.Files
                         colData[pixLength] = new Color((byte)(ti[pos + 2]),
                             (byte)(ti[pos + 1]),
                             (byte)(ti[pos + 0]),
-                            (byte)(ti[pos + 3]));
+                            mElementsPerPixel == 4 ? ti[pos + 3] : (byte)255);
                         repCounter++;
                         pixLength++;
                     }
@@ -210,12 +219,12 @@ namespace XNBase.Files
                     int raw = (ti[pos] + 1);
                     pos++;
                     int rawCounter = 0;
-                    while (rawCounter != raw && pixLength < colData.Length && pos + 3 < ti.Length)
+                    while (rawCounter != raw && pixLength < colData.Length && pos + Math.Max(mElementsPerPixel, 3) <= ti.Length)
                     {
                         colData[pixLength] = new Color((byte)(ti[pos + 2]),
                             (byte)(ti[pos + 1]),
                             (byte)(ti[pos + 0]),
-                            (byte)(ti[pos + 3]));
+                            mElementsPerPixel == 4 ? ti[pos + 3] : (byte)255);
                         pos += mElementsPerPixel;
                         rawCounter++;
                         pixLength++;

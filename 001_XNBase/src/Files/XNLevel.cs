@@ -49,94 +49,98 @@ namespace XNBase.Files
         public void LoadFromFile(string filename)
         {
             XNStream file = new XNFileStream(filename, XNFileAccessMode.Read);
-            // The stream is already dereferenced here, so the null check below never guards the
-            // first use.
-            file.ByteOrdering = ByteOrdering.LittleEndian;
-
-            if (file == null)
-                return;
-
-            // Object interfaces are not cleared, so entries from an earlier load stay and paths
-            // already present are not reloaded.
-            mLayers.Clear();
-            mTilesets.Clear();
-            mEffects.Clear();
-
-            mName = "";
-
-            // Lies Name des Levels, die Klasse bzw. der Name des Projekts sind Teil von XNInstance und sollen dort geladen werden
-            file.read(out mName);
-
-            file.read(out mBackgroundColor);
-            file.read(out mPlayLayer);
-            file.read(out mSpeed);
-
-            // Anzahl der Tilesets lesen
-            int tilesetCount = 0;
-            file.read(out tilesetCount);
-
-            // Lies die einzelnen Tilesets in den Container (dount load them twice, weil mit Map von LayerReader aus geladen wird)
-            for (int k = 0; k < tilesetCount; k++)
+            try
             {
-                string filepath = "";
-                // Name des in verwendung befindlichen Tileset einlesen
-                file.read(out filepath);              
+                // The stream is already dereferenced here, so the null check below never guards the
+                // first use.
+                file.ByteOrdering = ByteOrdering.LittleEndian;
 
-                // Duplicate paths in the file are loaded only once; the first occurrence wins.
-                if (!mTilesets.Keys.Contains(filepath))
+                if (file == null)
+                    return;
+
+                mLayers.Clear();
+                mTilesets.Clear();
+                mEffects.Clear();
+                mObjectInterfaces.Clear();
+
+                mName = "";
+
+                // Lies Name des Levels, die Klasse bzw. der Name des Projekts sind Teil von XNInstance und sollen dort geladen werden
+                file.read(out mName);
+
+                file.read(out mBackgroundColor);
+                file.read(out mPlayLayer);
+                file.read(out mSpeed);
+
+                // Anzahl der Tilesets lesen
+                int tilesetCount = 0;
+                file.read(out tilesetCount);
+
+                // Lies die einzelnen Tilesets in den Container (dount load them twice, weil mit Map von LayerReader aus geladen wird)
+                for (int k = 0; k < tilesetCount; k++)
                 {
-                    XNTileset tileset = new XNTileset();
-                    tileset.LoadFromFile(filepath);
-                    mTilesets.Add(filepath, tileset);
+                    string filepath = "";
+                    // Name des in verwendung befindlichen Tileset einlesen
+                    file.read(out filepath);              
+
+                    // Duplicate paths in the file are loaded only once; the first occurrence wins.
+                    if (!mTilesets.Keys.Contains(filepath))
+                    {
+                        XNTileset tileset = new XNTileset();
+                        tileset.LoadFromFile(filepath);
+                        mTilesets.Add(filepath, tileset);
+                    }
                 }
-            }
 
-            //--------------------------- Effect laden ------------------
-            int effectCount = 0;
-            file.read(out effectCount);
-            for (int i = 0; i < effectCount; i++)
-            {
-                string filepath = "";
-                file.read(out filepath);
-
-                if (!mEffects.Keys.Contains(filepath))
+                //--------------------------- Effect laden ------------------
+                int effectCount = 0;
+                file.read(out effectCount);
+                for (int i = 0; i < effectCount; i++)
                 {
-                    XNEffect effect = new XNEffect(filepath);
-                    mEffects.Add(filepath, effect);
-                }
-            }
-            //---------------------Object Interface----------------
-            int ifaceCount = 0;
-            file.read(out ifaceCount);
-            for (int i = 0; i < ifaceCount; i++)
-            {
-                string filepath = "";
-                file.read(out filepath);
+                    string filepath = "";
+                    file.read(out filepath);
 
-                if (!mObjectInterfaces.Keys.Contains(filepath))
-                {
-                    XNObjectInterface iFace = new XNObjectInterface();
-                    iFace.LoadFromFile(filepath);
-                    mObjectInterfaces.Add(filepath, iFace);
+                    if (!mEffects.Keys.Contains(filepath))
+                    {
+                        XNEffect effect = new XNEffect(filepath);
+                        mEffects.Add(filepath, effect);
+                    }
                 }
-            }
+                //---------------------Object Interface----------------
+                int ifaceCount = 0;
+                file.read(out ifaceCount);
+                for (int i = 0; i < ifaceCount; i++)
+                {
+                    string filepath = "";
+                    file.read(out filepath);
+
+                    if (!mObjectInterfaces.Keys.Contains(filepath))
+                    {
+                        XNObjectInterface iFace = new XNObjectInterface();
+                        iFace.LoadFromFile(filepath);
+                        mObjectInterfaces.Add(filepath, iFace);
+                    }
+                }
             
 
-            // Anzahl der Layer im aktuellen Dokument lesen
-            int layerCount = 0;
-            file.read(out layerCount);
+                // Anzahl der Layer im aktuellen Dokument lesen
+                int layerCount = 0;
+                file.read(out layerCount);
 
-            // Alle Layer im Dokument einlesen
-            for (int k = 0; k < layerCount; k++)
-            {
-                // Layers load after every tileset, effect and interface, since a layer can look
-                // them up by path through this level.
-                XNLayer layer = new XNLayer(this);
-                layer.LoadFromFile(file);
-                mLayers.Add(layer);
+                // Alle Layer im Dokument einlesen
+                for (int k = 0; k < layerCount; k++)
+                {
+                    // Layers load after every tileset, effect and interface, since a layer can look
+                    // them up by path through this level.
+                    XNLayer layer = new XNLayer(this);
+                    layer.LoadFromFile(file);
+                    mLayers.Add(layer);
+                }
             }
-
-            file.close();
+            finally
+            {
+                file.close();
+            }
         }
 
         public virtual void Unload()
@@ -158,55 +162,60 @@ namespace XNBase.Files
         public void SaveToFile(string filename)
         {
             XNStream file = new XNFileStream(filename, XNFileAccessMode.Write);
-            file.ByteOrdering = ByteOrdering.LittleEndian;
-            file.write(mName);
-
-            // Füge Hintergrundfarbe hinzu
-            file.write(mBackgroundColor);
-
-            // Füge playLayer hinzu
-            file.write(mPlayLayer);
-
-            // Füge Speedvector hinzu
-            file.write(mSpeed);
-
-            // Füge Tilesetcount hinzu
-            file.write(mTilesets.Keys.Count);
-
-            // Alle in der Szene befindlichen Tilesets geschrieben
-            foreach (string tileset in mTilesets.Keys)
+            try
             {
-                file.write(tileset);
+                file.ByteOrdering = ByteOrdering.LittleEndian;
+                file.write(mName);
+
+                // Füge Hintergrundfarbe hinzu
+                file.write(mBackgroundColor);
+
+                // Füge playLayer hinzu
+                file.write(mPlayLayer);
+
+                // Füge Speedvector hinzu
+                file.write(mSpeed);
+
+                // Füge Tilesetcount hinzu
+                file.write(mTilesets.Keys.Count);
+
+                // Alle in der Szene befindlichen Tilesets geschrieben
+                foreach (string tileset in mTilesets.Keys)
+                {
+                    file.write(tileset);
+                }
+
+                // Füge Effectcount hinzu
+                file.write(mEffects.Keys.Count);
+
+                // Alle in der Szene befindlichen Effects werden geschrieben.            
+                foreach (string effect in mEffects.Keys)
+                {
+                    file.write(effect);
+                }
+
+                // Füge IFace-Count hinzu
+                file.write(mObjectInterfaces.Keys.Count);
+
+                // Alle in der Szene befindlichen IFaces geschrieben.            
+                foreach (string path in mObjectInterfaces.Keys)
+                {
+                    file.write(path);
+                }
+
+                // Schreibe Anzahl der Layer in die aktuelle Datei
+                file.write(mLayers.Count);
+
+                // Alle im Level befindliche Layer werden geschrieben
+                foreach (XNLayer l in mLayers)
+                {
+                    l.SaveToFile(file);
+                }
             }
-
-            // Füge Effectcount hinzu
-            file.write(mEffects.Keys.Count);
-
-            // Alle in der Szene befindlichen Effects werden geschrieben.            
-            foreach (string effect in mEffects.Keys)
+            finally
             {
-                file.write(effect);
+                file.close();
             }
-
-            // Füge IFace-Count hinzu
-            file.write(mObjectInterfaces.Keys.Count);
-
-            // Alle in der Szene befindlichen IFaces geschrieben.            
-            foreach (string path in mObjectInterfaces.Keys)
-            {
-                file.write(path);
-            }
-
-            // Schreibe Anzahl der Layer in die aktuelle Datei
-            file.write(mLayers.Count);
-
-            // Alle im Level befindliche Layer werden geschrieben
-            foreach (XNLayer l in mLayers)
-            {
-                l.SaveToFile(file);
-            }
-
-            file.close();
         }
 
         /// <summary>

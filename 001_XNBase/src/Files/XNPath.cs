@@ -51,9 +51,9 @@ namespace XNBase.Files
             string[] absolutePathNodes = absP.Split('\\');
 
             int i = 0;
-            // The compare is case-sensitive. It runs out of bounds when one path is a prefix of
-            // the other or the two are equal.
-            while(homePathNodes[i] == absolutePathNodes[i])
+            // The compare is case-sensitive. The last home node is the file the result is relative
+            // to, so only the folders above it are compared.
+            while(i < homePathNodes.Length - 1 && i < absolutePathNodes.Length && homePathNodes[i] == absolutePathNodes[i])
                 ++i;
 
             string outputPath = "";

@@ -176,9 +176,10 @@ namespace XNBase.Graphics
 
             for (int k = 0; k < text.Length; k++)
             {
-                // Adds the trailing half-width of the previous glyph, so each glyph contributes
-                // the full width across two iterations.
+                // Adds the trailing half-width of the previous glyph once, so each glyph
+                // contributes the full width across two iterations.
                 pos.X += lastWidth;
+                lastWidth = 0;
 
                 // Das Render-Recheck '\' muss übersprungen werden, außerdem wird für die Sonderzeichen, wie z.B. [c] 
                 // die Schleife mit einem Sprung übergangen

@@ -10,8 +10,7 @@ namespace XNBase.Graphics
     public class XNRenderTargetManager
     {
         /// <summary>
-        /// Always sized for two channels, so a channel count above 2 makes LoadContent index past
-        /// the end.
+        /// LoadContent sizes it for the channel count.
         /// </summary>
         protected XNRenderChannel[] mChannels = new XNRenderChannel[2];
 
@@ -22,7 +21,7 @@ namespace XNBase.Graphics
         private int mWidth;
         private int mHeight;
         /// <summary>
-        /// Channel index checks below accept only 0 and 1, whatever this count is.
+        /// Channel index checks below accept 0 to this count less one.
         /// </summary>
         private int mNumChannels = 2;
         private SurfaceFormat mFormat = SurfaceFormat.Color;
@@ -72,6 +71,7 @@ namespace XNBase.Graphics
                 mHeight = XNCore.XNInstance.BackBufferHeight;
             }
 
+            mChannels = new XNRenderChannel[mNumChannels];
             for (int i = 0; i < mNumChannels; ++i)
             {
                 // Channels are structs held in the array, so assigning through the element writes
@@ -101,7 +101,7 @@ namespace XNBase.Graphics
         public void SetActiveRenderTarget(int channel, int num)
         {
             // Out-of-range input is ignored silently and the current binding stays as it was.
-            if (num > 1 || num < 0 || channel > 1 || channel < 0)
+            if (num > 1 || num < 0 || channel >= mNumChannels || channel < 0)
                 return;
 
             mActiveRT = num;
@@ -112,7 +112,7 @@ namespace XNBase.Graphics
 
         public void SetActiveChannel(int channel)
         {
-            if (channel > 1 || channel < 0)
+            if (channel >= mNumChannels || channel < 0)
                 return;
 
             mActiveChannel = channel;

@@ -405,7 +405,7 @@ namespace XNBase.RenderItems
         public float BoundingRectangleScale
         {
             get { return mBRectangleScale; }
-            set { mBRectangleScale = value; }
+            set { mBRectangleScale = value; UpdateBounds(); }
         }
     }
 }

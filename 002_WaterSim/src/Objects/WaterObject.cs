@@ -255,9 +255,9 @@ namespace WaterSim.Objects
 
             XNRenderTargetManager.SetBackbuffer();
             
-            // Starts the clock at initialisation, so the first dt is the time since Init and not
-            // the total play time.
-            mOldTime = WaterCore.Instance.PlayTime;
+            // Starts the clock one default step before initialisation, so the first dt is that
+            // step and not zero or the total play time.
+            mOldTime = WaterCore.Instance.PlayTime - mDeltaTime;
         }
 
         /// <summary>
@@ -725,7 +725,8 @@ namespace WaterSim.Objects
         }
 
         /// <summary>
-        /// Each pass draws into the target bound at that time. The first target is mVorticityTex.
+        /// Each pass draws into the target bound at that time. The first target is mVorticityTex,
+        /// the others the velocity's active target, which is then swapped in.
         /// </summary>
         public void ComputeVorticity()
         {
@@ -754,6 +755,9 @@ namespace WaterSim.Objects
                 mVelocityTex.Set();
             }
             WaterCore.Instance.Effects["shaders/Vorticity"].End();
+
+            mVelocityTex.SwitchActiveRenderTarget();
+            DrawBorders(mVelocityTex, -1.0f);
         }
 
         /// <summary>

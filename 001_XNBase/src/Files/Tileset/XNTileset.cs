@@ -137,29 +137,34 @@ namespace XNBase.Files.Tileset
             XNStream file;
 
             file = new XNFileStream(filename, XNFileAccessMode.Read);
-            file.ByteOrdering = ByteOrdering.LittleEndian;
+            try
+            {
+                file.ByteOrdering = ByteOrdering.LittleEndian;
 
-            file.read(out mName);
-            mFilename = filename;
+                file.read(out mName);
+                mFilename = filename;
 
-            Int32 length;
+                Int32 length;
 
-            file.read(out length);
-            for (int i = 0; i < length; i++) {
-                // Channels are read before tiles so a tile's index lookups find the channels.
-                XNTilesetChannel channel = CreateChannel("");
-                channel.LoadFromFile(file, keepimagedata);
+                file.read(out length);
+                for (int i = 0; i < length; i++) {
+                    // Channels are read before tiles so a tile's index lookups find the channels.
+                    XNTilesetChannel channel = CreateChannel("");
+                    channel.LoadFromFile(file, keepimagedata);
+                }
+
+                file.read(out length);
+                for (int i = 0; i < length; i++) {
+                    // Tiles are created with an empty source, so no images are loaded here; they are
+                    // loaded later by UpdateTilesFromSources.
+                    XNTilesetTile tile = CreateTile("");
+                    tile.LoadFromFile(file);
+                }
             }
-
-            file.read(out length);
-            for (int i = 0; i < length; i++) {
-                // Tiles are created with an empty source, so no images are loaded here; they are
-                // loaded later by UpdateTilesFromSources.
-                XNTilesetTile tile = CreateTile("");
-                tile.LoadFromFile(file);
+            finally
+            {
+                file.close();
             }
-
-            file.close();
         }
 
         public String Name

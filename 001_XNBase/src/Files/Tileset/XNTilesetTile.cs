@@ -44,6 +44,13 @@ namespace XNBase.Files.Tileset
         private Texture2D[] mTextures;
         private Boolean mCrop = true;
 
+        // Channel 0's size before CropImage and the corner of the area it kept; the other
+        // channels' source files must have that size and are cut to the same area.
+        private int mSourceWidth;
+        private int mSourceHeight;
+        private int mCropX;
+        private int mCropY;
+
         public XNTilesetTile(XNTileset parent, int index)
         {
             mParent = parent;
@@ -92,6 +99,14 @@ namespace XNBase.Files.Tileset
         /// </summary>
         public void CropImage(int index)
         {
+            if (index == 0 && mImages[index] != null)
+            {
+                mSourceWidth = mImages[index].Width;
+                mSourceHeight = mImages[index].Height;
+                mCropX = 0;
+                mCropY = 0;
+            }
+
             if (!mCrop)
                 return;
 
@@ -101,7 +116,7 @@ namespace XNBase.Files.Tileset
             Int32 minX = mImages[index].Width;
             Int32 minY = mImages[index].Height;
 
-            // With no visible pixel the maxima stay at -1 and the minima at the image size.
+            // With no visible pixel the maxima stay at -1 and the image is kept whole.
             Int32 maxX = -1;
             Int32 maxY = -1;
 
@@ -114,6 +129,9 @@ namespace XNBase.Files.Tileset
                         maxX = Math.Max(x, maxX);
                         maxY = Math.Max(y, maxY);
                     }
+
+            if (maxX < 0)
+                return;
 
             // Nothing to trim when the visible area already touches all four edges.
             if (minX == 0 &&
@@ -138,6 +156,12 @@ namespace XNBase.Files.Tileset
 
             mWidth = height; 
             mHeight = width;
+
+            if (index == 0)
+            {
+                mCropX = minX;
+                mCropY = minY;
+            }
         }
 
         public void CropImages ()
@@ -159,7 +183,7 @@ namespace XNBase.Files.Tileset
 
         /// <summary>
         /// Releases the old images and textures and makes new arrays of the given length, all
-        /// entries null.
+        /// entries null. Until channel 0 is cropped, the other channels are held to the tile's size.
         /// </summary>
         public void SetSourceCount(int number)
         {
@@ -178,6 +202,11 @@ namespace XNBase.Files.Tileset
 
             for (int i = 0; i < mTextures.Length; i++)
                 mTextures[i] = null;
+
+            mSourceWidth = mWidth;
+            mSourceHeight = mHeight;
+            mCropX = 0;
+            mCropY = 0;
         }
 
         /// <summary>
@@ -229,21 +258,28 @@ namespace XNBase.Files.Tileset
 
             mImages[index].LoadFromTGAFile(sourceFilename);
 
-            // Channel 0 sets the tile size; other channels must match it exactly, or their image
-            // is dropped and no texture is made.
+            // Channel 0 sets the tile size; other channels must match its size before the crop and
+            // are cut to the area it kept, or their image is dropped and no texture is made.
             if (index == 0) {
                 mWidth = mImages[index].Width;
                 mHeight = mImages[index].Height;
             }
             else
-                if (mImages[index].Width != mWidth ||
-                    mImages[index].Height != mHeight)
+                if (mImages[index].Width != mSourceWidth ||
+                    mImages[index].Height != mSourceHeight)
                 {
                     mImages[index] = null;
                     return;
                 }
 
-            CropImage(index);
+            if (index == 0)
+                CropImage(index);
+            else
+            {
+                XNImage area = new XNImage(mWidth, mHeight);
+                area.InsertImage(mImages[index], 0, 0, mWidth, mHeight, mCropX, mCropY);
+                mImages[index] = area;
+            }
 
             mTextures[index] = new Texture2D(XNBase.Base.XNCore.XNInstance.GraphicsDevice, mWidth, mHeight);
             mTextures[index].SetData<Color>(mImages[index].ColorData);
