@@ -155,7 +155,7 @@ namespace XNBase.Files
                             mColorData[k] = new Color((byte)(image[k * mElementsPerPixel + 2]),
                                 (byte)(image[k * mElementsPerPixel + 1]),
                                 (byte)(image[k * mElementsPerPixel + 0]),
-                                mElementsPerPixel == 4 ? image[k * 4 + 3] : (byte)255);
+                                mElementsPerPixel == 4 ? image[k * mElementsPerPixel + 3] : (byte)255);
                         }
                     }
                     else
@@ -168,7 +168,7 @@ namespace XNBase.Files
                                 mColorData[x + y * mWidth] = new Color((byte)(image[k * mElementsPerPixel + 2]),
                                     (byte)(image[k * mElementsPerPixel + 1]),
                                     (byte)(image[k * mElementsPerPixel + 0]),
-                                    mElementsPerPixel == 4 ? image[k * 4 + 3] : (byte)255);
+                                    mElementsPerPixel == 4 ? image[k * mElementsPerPixel + 3] : (byte)255);
                                 k++;
                             }
                         }
