@@ -319,9 +319,9 @@ namespace WaterSim.Tests
             Assert.Equal(media + "here.txt", pathes.GetFilePath(media + "here.txt"));
             Assert.Equal(media + "here.txt", pathes.GetFilePath("here.txt"));
             Assert.Equal("", pathes.GetFilePath("gone.txt"));
-            Assert.Equal("..\\x", XNPath.MakeRealtive("C:\\a\\x", "C:\\a\\b\\c"));
-            Assert.Equal("c\\d", XNPath.MakeRealtive("C:\\a\\b\\c\\d", "C:\\a\\b\\c"));
-            Assert.Equal("c", XNPath.MakeRealtive("C:\\a\\b\\c", "C:\\a\\b\\c"));
+            Assert.Equal("..\\x", XNPath.MakeRelative("C:\\a\\x", "C:\\a\\b\\c"));
+            Assert.Equal("c\\d", XNPath.MakeRelative("C:\\a\\b\\c\\d", "C:\\a\\b\\c"));
+            Assert.Equal("c", XNPath.MakeRelative("C:\\a\\b\\c", "C:\\a\\b\\c"));
             Assert.Equal("a\\b", XNPath.Normalize("a/b"));
         }
 

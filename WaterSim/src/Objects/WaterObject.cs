@@ -432,15 +432,15 @@ namespace WaterSim.Objects
         /// Copies the previous buffer into the active one, draws the four edge lines over it, then
         /// swaps. Afterwards the result is in InactiveRenderTarget, like every other pass here.
         /// </summary>
-        public void DrawBorders(XNRenderTargetManager mTarget, float scale)
+        public void DrawBorders(XNRenderTargetManager target, float scale)
         {
             // The active target is cleared and the inactive one is read, so a pass never samples
             // the buffer it is writing.
-            mTarget.Set();
+            target.Set();
             WaterCore.Instance.GraphicsDevice.Clear(Color.Black);
 
             //Copy pass
-            WaterCore.Instance.Effects["shaders/Copy"].Parameters["xCopyTex"].SetValue(mTarget.InactiveRenderTarget.GetTexture());
+            WaterCore.Instance.Effects["shaders/Copy"].Parameters["xCopyTex"].SetValue(target.InactiveRenderTarget.GetTexture());
             WaterCore.Instance.Effects["shaders/Copy"].Begin();
             for (int i = 0; i < WaterCore.Instance.Effects["shaders/Copy"].CurrentTechnique.Passes.Count; i++)
             {
@@ -482,12 +482,12 @@ namespace WaterSim.Objects
             WaterCore.Instance.IMRenderer.AddLine(new XNLine(vecTRR, vecTLR, new Vector4(0, 1, 0, 0), texBR, texBL));
 
             WaterCore.Instance.Effects["shaders/Borders"].Parameters["xScale"].SetValue(scale);
-            WaterCore.Instance.Effects["shaders/Borders"].Parameters["xTargetTex"].SetValue(mTarget.InactiveRenderTarget.GetTexture());
+            WaterCore.Instance.Effects["shaders/Borders"].Parameters["xTargetTex"].SetValue(target.InactiveRenderTarget.GetTexture());
             WaterCore.Instance.IMRenderer.Draw();
 
             // Callers read the result through InactiveRenderTarget. That only holds because of
             // this swap.
-            mTarget.SwitchActiveRenderTarget();
+            target.SwitchActiveRenderTarget();
         }
 
 

@@ -42,8 +42,8 @@ namespace XNBase.Base
             mRotation = angle;
 
             Vector2 relCorner = new Vector2();
-            float cosAngle;
-            float sinAngle;
+            float rotatedX;
+            float rotatedY;
             Vector2 resMin = new Vector2(float.MaxValue, float.MaxValue);
             Vector2 resMax = new Vector2(float.MinValue, float.MinValue);
 
@@ -51,13 +51,12 @@ namespace XNBase.Base
             {
                 relCorner = corner - mCenter;
 
-                // Standard 2D rotation about the center; the names cosAngle and sinAngle hold the
-                // rotated X and Y, not the cosine and sine.
-                cosAngle = (float)Math.Cos(mRotation) * relCorner.X - (float)Math.Sin(mRotation) * relCorner.Y;
-                sinAngle = (float)Math.Sin(mRotation) * relCorner.X + (float)Math.Cos(mRotation) * relCorner.Y;
+                // Standard 2D rotation about the center.
+                rotatedX = (float)Math.Cos(mRotation) * relCorner.X - (float)Math.Sin(mRotation) * relCorner.Y;
+                rotatedY = (float)Math.Sin(mRotation) * relCorner.X + (float)Math.Cos(mRotation) * relCorner.Y;
 
-                relCorner.X = cosAngle;
-                relCorner.Y = sinAngle;
+                relCorner.X = rotatedX;
+                relCorner.Y = rotatedY;
 
                 if (relCorner.X < resMin.X)
                     resMin.X = relCorner.X;
@@ -113,11 +112,11 @@ namespace XNBase.Base
             {
                 Vector2 relCorner = result[i] - mCenter;
 
-                float cosAngle = (float)Math.Cos(mRotation) * relCorner.X - (float)Math.Sin(mRotation) * relCorner.Y;
-                float sinAngle = (float)Math.Sin(mRotation) * relCorner.X + (float)Math.Cos(mRotation) * relCorner.Y;
+                float rotatedX = (float)Math.Cos(mRotation) * relCorner.X - (float)Math.Sin(mRotation) * relCorner.Y;
+                float rotatedY = (float)Math.Sin(mRotation) * relCorner.X + (float)Math.Cos(mRotation) * relCorner.Y;
 
-                relCorner.X = cosAngle;
-                relCorner.Y = sinAngle;
+                relCorner.X = rotatedX;
+                relCorner.Y = rotatedY;
 
                 result[i] = relCorner + mCenter;
             }
@@ -190,8 +189,8 @@ namespace XNBase.Base
 
             // The four branches below select which corners give the extremes, depending on the
             // signs of the relative cosine and sine.
-            bool x_pos = dCos > 0;
-            bool y_pos = dSin > 0;
+            bool cosPositive = dCos > 0;
+            bool sinPositive = dSin > 0;
 
             XNBoundingRectangle boxa = new XNBoundingRectangle();
             boxa.Size = this.Size;
@@ -199,52 +198,48 @@ namespace XNBase.Base
             // angle, then moved back.
             boxa.Center = this.Center - rect.Center;
 
-            Vector2 rotatedCorner = new Vector2();
+            Vector2 rotatedCenter = new Vector2();
 
-            rotatedCorner.X = (float)Math.Cos(-rect.Rotation) * boxa.Center.X - (float)Math.Sin(-rect.Rotation) * boxa.Center.Y;
-            rotatedCorner.Y = (float)Math.Sin(-rect.Rotation) * boxa.Center.X + (float)Math.Cos(-rect.Rotation) * boxa.Center.Y;
-            boxa.Center = rotatedCorner + rect.Center;
+            rotatedCenter.X = (float)Math.Cos(-rect.Rotation) * boxa.Center.X - (float)Math.Sin(-rect.Rotation) * boxa.Center.Y;
+            rotatedCenter.Y = (float)Math.Sin(-rect.Rotation) * boxa.Center.X + (float)Math.Cos(-rect.Rotation) * boxa.Center.Y;
+            boxa.Center = rotatedCenter + rect.Center;
             
             double x = .5 * boxa.Size.X;
             double y = .5 * boxa.Size.Y;
-            double aTheta, aC;
 
-            double uc = dCos * x;
-            double td = dSin * x;
+            double cosX = dCos * x;
+            double sinX = dSin * x;
 
-            aC = boxa.Center.X + uc + x;
-            aTheta = boxa.Center.Y + td + y;
+            double cosY = dCos * y;
+            double sinY = dSin * y;
 
-            double ak = dCos * y;
-            double iX = dSin * y;
-
-            aC = boxa.Center.X;
-            aTheta = boxa.Center.Y;
+            double centerX = boxa.Center.X;
+            double centerY = boxa.Center.Y;
 
             // The other rectangle's edges relative to this rectangle's transformed center, so this
             // rectangle is centered at the origin from here on.
-            bLeft = rect.Center.X - aC - rect.Size.X / 2.0f;
-            bTop = rect.Center.Y - aTheta - rect.Size.Y / 2.0f;
+            bLeft = rect.Center.X - centerX - rect.Size.X / 2.0f;
+            bTop = rect.Center.Y - centerY - rect.Size.Y / 2.0f;
             bRight = bLeft + rect.Size.X;
             bBottom = bTop + rect.Size.Y;
 
-            if (x_pos)
-                if (y_pos) {
-                    aLeft = -(aRight = uc + iX);
-                    aTop = -(aBottom = ak + td);
+            if (cosPositive)
+                if (sinPositive) {
+                    aLeft = -(aRight = cosX + sinY);
+                    aTop = -(aBottom = cosY + sinX);
                 }
                 else {
-                    aLeft = -(aRight = uc - iX);
-                    aTop = -(aBottom = ak - td);
+                    aLeft = -(aRight = cosX - sinY);
+                    aTop = -(aBottom = cosY - sinX);
                 }
             else
-                if (y_pos) {
-                    aRight = -(aLeft = uc - iX);
-                    aBottom = -(aTop = ak - td);
+                if (sinPositive) {
+                    aRight = -(aLeft = cosX - sinY);
+                    aBottom = -(aTop = cosY - sinX);
                 }
                 else {
-                    aRight = -(aLeft = uc + iX);
-                    aBottom = -(aTop = ak + td);
+                    aRight = -(aLeft = cosX + sinY);
+                    aBottom = -(aTop = cosY + sinX);
                 }
 
             // Separation along the other rectangle's axes, using this rectangle's projected half
@@ -254,8 +249,8 @@ namespace XNBase.Base
 
             // Separation along this rectangle's own axes, projecting the other rectangle's corners
             // onto them and comparing with the half size x and y.
-            if (x_pos)
-                if (y_pos) {
+            if (cosPositive)
+                if (sinPositive) {
                     if (dCos * bRight + dSin * bBottom < -x ||
                         dCos * bLeft + dSin * bTop > x ||
                         dCos * bBottom - dSin * bLeft < -y ||
@@ -274,7 +269,7 @@ namespace XNBase.Base
                     return true;
                 }
             else
-                if (y_pos) {
+                if (sinPositive) {
                     if (dCos * bLeft + dSin * bBottom < -x ||
                         dCos * bRight + dSin * bTop > x ||
                         dCos * bTop - dSin * bLeft < -y ||

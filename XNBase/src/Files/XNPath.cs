@@ -42,7 +42,7 @@ namespace XNBase.Files
         /// <summary>
         /// Splits on backslashes only, so it is meant for Windows paths.
         /// </summary>
-        public static string MakeRealtive(string absolute, string homePath)
+        public static string MakeRelative(string absolute, string homePath)
         {
             string homeP = Path.GetFullPath(homePath);
             string absP = Path.GetFullPath(absolute);

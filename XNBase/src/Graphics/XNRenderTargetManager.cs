@@ -151,8 +151,8 @@ namespace XNBase.Graphics
         /// </summary>
         public RenderTarget2D GetInactiveRenderTarget(int channel)
         {
-            int activeRT = (mActiveRT + 1) % 2;
-            return mChannels[channel].Targets[activeRT];
+            int inactiveRT = (mActiveRT + 1) % 2;
+            return mChannels[channel].Targets[inactiveRT];
         }
 
         public RenderTarget2D ActiveRenderTarget

@@ -227,33 +227,33 @@ namespace XNBase.RenderItems
                 // frame.
                 pos = pos - mPosition;
 
-                Vector2 worldPos = new Vector2();
-                worldPos.X = (float)Math.Cos(-mRotation) * pos.X - (float)Math.Sin(-mRotation) * pos.Y;
-                worldPos.Y = (float)Math.Sin(-mRotation) * pos.X + (float)Math.Cos(-mRotation) * pos.Y;
+                Vector2 localPos = new Vector2();
+                localPos.X = (float)Math.Cos(-mRotation) * pos.X - (float)Math.Sin(-mRotation) * pos.Y;
+                localPos.Y = (float)Math.Sin(-mRotation) * pos.X + (float)Math.Cos(-mRotation) * pos.Y;
 
                 Vector2 texCenter = mTileset.Tiles[mRenderingTile].Center;
                 texCenter.X -= 0.5f;
                 texCenter.Y -= 0.5f;
                 texCenter = texCenter * mSize;
 
-                Vector2 min = worldPos + texCenter;
-                Vector2 max = min / mSize;
+                Vector2 quadPos = localPos + texCenter;
+                Vector2 unitPos = quadPos / mSize;
                 // Texture rows grow downward while world Y grows upward, so Y is flipped before
                 // the shift into 0..1 tile space.
-                max.Y = -max.Y;
-                Vector2 minCoord = new Vector2(max.X + 0.5f, max.Y + 0.5f);
+                unitPos.Y = -unitPos.Y;
+                Vector2 tileCoord = new Vector2(unitPos.X + 0.5f, unitPos.Y + 0.5f);
                 // Only negative coordinates are clamped; GetPixel returns black (alpha 0) for flat
                 // indices outside the image.
-                if (minCoord.X < 0)
-                    minCoord.X = 0;
-                if (minCoord.Y < 0)
-                    minCoord.Y = 0;
+                if (tileCoord.X < 0)
+                    tileCoord.X = 0;
+                if (tileCoord.Y < 0)
+                    tileCoord.Y = 0;
 
-                Vector2 minPixel = new Vector2(minCoord.X * mTileset.Tiles[mRenderingTile].Width, minCoord.Y * mTileset.Tiles[mRenderingTile].Height);
-                Vector2 minSprite = new Vector2(minPixel.X + (float)Math.Floor(mTileset.Tiles[mRenderingTile].ImageInfo.Min.X * img.Width), minPixel.Y + (float)Math.Floor((1.0f - mTileset.Tiles[mRenderingTile].ImageInfo.Min.Y) * img.Height));
+                Vector2 tilePixel = new Vector2(tileCoord.X * mTileset.Tiles[mRenderingTile].Width, tileCoord.Y * mTileset.Tiles[mRenderingTile].Height);
+                Vector2 imagePixel = new Vector2(tilePixel.X + (float)Math.Floor(mTileset.Tiles[mRenderingTile].ImageInfo.Min.X * img.Width), tilePixel.Y + (float)Math.Floor((1.0f - mTileset.Tiles[mRenderingTile].ImageInfo.Min.Y) * img.Height));
                 // Alpha above 5 counts as solid, so nearly transparent edge pixels do not register
                 // hits.
-                if (img.GetPixel((int)minSprite.X, (int)minSprite.Y).A > 5)
+                if (img.GetPixel((int)imagePixel.X, (int)imagePixel.Y).A > 5)
                 {
                     return true;
                 }

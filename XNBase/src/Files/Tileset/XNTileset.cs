@@ -68,7 +68,7 @@ namespace XNBase.Files.Tileset
         public void UpdateTilesFromSources()
         {
             foreach (XNTilesetTile tile in mTiles)
-                tile.UpadetFromSources();
+                tile.UpdateFromSources();
         }
 
         internal XNTilesetChannel CreateChannel(String name) {

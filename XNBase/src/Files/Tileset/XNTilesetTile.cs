@@ -140,22 +140,18 @@ namespace XNBase.Files.Tileset
                 maxY == mImages[index].Height - 1)
                 return;
 
-            // The names are swapped: height holds the cropped width and width holds the cropped
-            // height; the new image and the tile size take them in the same swapped order, so the
-            // result stays consistent.
-            int height = maxX - minX + 1;
-            int width = maxY - minY + 1;
+            int width = maxX - minX + 1;
+            int height = maxY - minY + 1;
 
             // Example: a 64x64 image with visible pixels from x 10 to 29 and y 5 to 44 gives a
             // 20x40 image with its source area starting at (10, 5).
-            XNImage tmpImage = new XNImage(height, width);
-            tmpImage.InsertImage(mImages[index], 0, 0, height, width, minX, minY);
+            XNImage tmpImage = new XNImage(width, height);
+            tmpImage.InsertImage(mImages[index], 0, 0, width, height, minX, minY);
             
-            mImages[index] = null;
             mImages[index] = tmpImage;
 
-            mWidth = height; 
-            mHeight = width;
+            mWidth = width;
+            mHeight = height;
 
             if (index == 0)
             {
@@ -313,7 +309,7 @@ namespace XNBase.Files.Tileset
             }
         }
 
-        public void UpadetFromSources()
+        public void UpdateFromSources()
         {
             LoadFromSources(mSource);
         }
@@ -396,12 +392,11 @@ namespace XNBase.Files.Tileset
 
             data.read(out mCrop);
 
-            // This holds the marker count, not a string length.
-            Int32 stringLength = 0;
+            Int32 markerCount = 0;
 
-            data.read(out stringLength);
+            data.read(out markerCount);
 
-            mMarkers = new Marker[stringLength];
+            mMarkers = new Marker[markerCount];
 
             for (int i = 0; i < mMarkers.Length; i++) {
                 data.read(out mMarkers[i].Name);
