@@ -129,11 +129,11 @@ namespace WaterSim
 
             // Each settings section is a dictionary. A missing key throws, and the casts need
             // exact types: string, int and bool.
-            mPathes.MediaPath = (string)((Dictionary<string, object>)Instance.Settings["Content"])["ContentPath"];
-            graphics.PreferredBackBufferWidth = (int)((Dictionary<string, object>)Instance.Settings["Display"])["ResX"];
-            graphics.PreferredBackBufferHeight = (int)((Dictionary<string, object>)Instance.Settings["Display"])["ResY"];
+            mPathes.MediaPath = (string)Instance.Settings["Content"]["ContentPath"];
+            graphics.PreferredBackBufferWidth = (int)Instance.Settings["Display"]["ResX"];
+            graphics.PreferredBackBufferHeight = (int)Instance.Settings["Display"]["ResY"];
 
-            if ((bool)((Dictionary<string, object>)Instance.Settings["Display"])["Fullscreen"])
+            if ((bool)Instance.Settings["Display"]["Fullscreen"])
                 graphics.ToggleFullScreen();
 
             graphics.SynchronizeWithVerticalRetrace = true;
@@ -155,10 +155,8 @@ namespace WaterSim
             // Dictionary.Add throws on a duplicate key, so repeated LoadContent calls only add
             // shaders not yet present.
             if (!mEffects.Keys.Contains("shaders/SimpleTex"))
-            {
-                XNEffect tEffect = new XNEffect("shaders/SimpleTex");
-                mEffects.Add("shaders/SimpleTex", tEffect);
-            }
+                mEffects.Add("shaders/SimpleTex", new XNEffect("shaders/SimpleTex"));
+
             if (!mEffects.Keys.Contains("shaders/Simple"))
                 mEffects.Add("shaders/Simple", new XNEffect("shaders/Simple"));
 

@@ -12,12 +12,10 @@ namespace XNBase.Base
 
         /// <summary>
         /// Returns a value in [min, max) from the shared generator with a fixed seed, so the
-        /// sequence is the same on every run; the local time-seeded generator is never used.
+        /// sequence is the same on every run.
         /// </summary>
         public static float RandomBetween(float min, float max)
         {
-            Random random = new Random(DateTime.Now.Millisecond);
-
             float randomNumber = (float)mRandom.NextDouble();
 
             return randomNumber * (max - min) + min;

@@ -120,7 +120,7 @@ namespace XNBase.Files
                 filestream.read(out imageDescriptor);
                 // Bit 5 of the descriptor clear means rows are stored bottom-up; they are placed
                 // flipped so row 0 is the top.
-                bool inverted = ((imageDescriptor & 0x20) == 0) ? true : false;
+                bool inverted = (imageDescriptor & 0x20) == 0;
                 // The image ID field, id bytes long, comes between the header and the pixels.
                 byte[] imageID;
                 filestream.read(out imageID, id);
@@ -152,9 +152,9 @@ namespace XNBase.Files
                         for (int k = 0; k < pixelCount; k++)
                         {
                             // TGA stores pixels as BGRA, so bytes 2, 1, 0 become R, G, B.
-                            mColorData[k] = new Color((byte)(image[k * mElementsPerPixel + 2]),
-                                (byte)(image[k * mElementsPerPixel + 1]),
-                                (byte)(image[k * mElementsPerPixel + 0]),
+                            mColorData[k] = new Color(image[k * mElementsPerPixel + 2],
+                                image[k * mElementsPerPixel + 1],
+                                image[k * mElementsPerPixel + 0],
                                 mElementsPerPixel == 4 ? image[k * mElementsPerPixel + 3] : (byte)255);
                         }
                     }
@@ -165,9 +165,9 @@ namespace XNBase.Files
                         {
                             for (int x = 0; x < mWidth && k < pixelCount; x++)
                             {
-                                mColorData[x + y * mWidth] = new Color((byte)(image[k * mElementsPerPixel + 2]),
-                                    (byte)(image[k * mElementsPerPixel + 1]),
-                                    (byte)(image[k * mElementsPerPixel + 0]),
+                                mColorData[x + y * mWidth] = new Color(image[k * mElementsPerPixel + 2],
+                                    image[k * mElementsPerPixel + 1],
+                                    image[k * mElementsPerPixel + 0],
                                     mElementsPerPixel == 4 ? image[k * mElementsPerPixel + 3] : (byte)255);
                                 k++;
                             }
@@ -204,9 +204,9 @@ namespace XNBase.Files
                     int repCounter = 0;
                     while (repCounter != rep && pixLength < colData.Length)
                     {
-                        colData[pixLength] = new Color((byte)(ti[pos + 2]),
-                            (byte)(ti[pos + 1]),
-                            (byte)(ti[pos + 0]),
+                        colData[pixLength] = new Color(ti[pos + 2],
+                            ti[pos + 1],
+                            ti[pos + 0],
                             mElementsPerPixel == 4 ? ti[pos + 3] : (byte)255);
                         repCounter++;
                         pixLength++;
@@ -221,9 +221,9 @@ namespace XNBase.Files
                     int rawCounter = 0;
                     while (rawCounter != raw && pixLength < colData.Length && pos + Math.Max(mElementsPerPixel, 3) <= ti.Length)
                     {
-                        colData[pixLength] = new Color((byte)(ti[pos + 2]),
-                            (byte)(ti[pos + 1]),
-                            (byte)(ti[pos + 0]),
+                        colData[pixLength] = new Color(ti[pos + 2],
+                            ti[pos + 1],
+                            ti[pos + 0],
                             mElementsPerPixel == 4 ? ti[pos + 3] : (byte)255);
                         pos += mElementsPerPixel;
                         rawCounter++;
@@ -277,10 +277,10 @@ namespace XNBase.Files
                 int pixelCount = Math.Min(mColorData.Length, image.Length / 4);
                 for (int k = 0; k < pixelCount; k++)
                 {
-                    mColorData[k] = new Color((byte)(image[k*4]), 
-                        (byte)(image[k*4+1]), 
-                        (byte)(image[k*4+2]),
-                        (byte)(image[k*4+3]));
+                    mColorData[k] = new Color(image[k*4], 
+                        image[k*4+1], 
+                        image[k*4+2],
+                        image[k*4+3]);
                 }
             }                     
         }

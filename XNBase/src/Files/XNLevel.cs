@@ -51,12 +51,7 @@ namespace XNBase.Files
             XNStream file = new XNFileStream(filename, XNFileAccessMode.Read);
             try
             {
-                // The stream is already dereferenced here, so the null check below never guards the
-                // first use.
                 file.ByteOrdering = ByteOrdering.LittleEndian;
-
-                if (file == null)
-                    return;
 
                 mLayers.Clear();
                 mTilesets.Clear();

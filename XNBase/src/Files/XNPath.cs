@@ -73,9 +73,7 @@ namespace XNBase.Files
 
         public static string Normalize(string path)
         {
-            string newPath = "";
-            newPath = path.Replace('/','\\');
-            return newPath;
+            return path.Replace('/','\\');
         }
 
 

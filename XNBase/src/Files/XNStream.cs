@@ -543,8 +543,7 @@ namespace XNBase.Files
             for(i = 0; i < byteData.Length; ++i)
                 charData[i] = (char)byteData[i];
 
-            string tempString = new string(charData);
-            return tempString;
+            return new string(charData);
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace XNBase.Graphics
 
             // The font texture is treated as a 32 by 32 grid of cells; a 512x512 texture gives a
             // 16x16 pixel cell.
-            Vector2 charSize = ((Vector2)font.TextureSize) / 32;
+            Vector2 charSize = font.TextureSize / 32;
 
             // Each glyph advances pos.X by half its width before drawing and half after, so the
             // quad sits centred on its cell and the pen ends at its right edge.
@@ -101,7 +101,7 @@ namespace XNBase.Graphics
                             // Special symbols are drawn untinted and keep only the requested
                             // alpha; the requested colour is restored after the draw.
                             mEffect.Parameters["xColor"].SetValue(new Vector4(1, 1, 1, color.W));
-                            pos.X += (float)((xnch.Width / 2f) * charSize.X * size);
+                            pos.X += (xnch.Width / 2f) * charSize.X * size;
                             Matrix worldMat = Matrix.CreateTranslation(new Vector3(pos, 0)) *
                               view * projection;
                             mEffect.Parameters["xWorldViewProj"].SetValue(
@@ -124,7 +124,7 @@ namespace XNBase.Graphics
                             mEffect.Parameters["xColor"].SetValue(color);
 
                             // Nächste Position setzen
-                            pos.X += (float)((xnch.Width / 2f) * charSize.X * size);
+                            pos.X += (xnch.Width / 2f) * charSize.X * size;
                         }
                     }
                 }
@@ -141,7 +141,7 @@ namespace XNBase.Graphics
                     // angepasst werden                 
                     Vector2 bs = (max - min) * size * charSize;
                     mEffect.Parameters["xSize"].SetValue(bs);
-                    pos.X += (float)((font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size);
+                    pos.X += (font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size;
                     Matrix worldMat = Matrix.CreateTranslation(new Vector3(pos, 0)) *
                       view * projection;
                     mEffect.Parameters["xWorldViewProj"].SetValue(
@@ -155,7 +155,7 @@ namespace XNBase.Graphics
                         mEffect.CurrentTechnique.Passes[i].End();
                     }
                     mEffect.End();
-                    pos.X += (float)((font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size);
+                    pos.X += (font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size;
                 }
             }
         }
@@ -172,7 +172,7 @@ namespace XNBase.Graphics
             Vector2 pos = Vector2.Zero;
             float lastWidth = 0;
 
-            Vector2 charSize = ((Vector2)font.TextureSize) / 32;
+            Vector2 charSize = font.TextureSize / 32;
 
             for (int k = 0; k < text.Length; k++)
             {
@@ -204,11 +204,11 @@ namespace XNBase.Graphics
                     {
                         if (xnch.CharSequence == ch)
                         {
-                            pos.X += (float)((xnch.Width / 2f) * charSize.X * size);
+                            pos.X += (xnch.Width / 2f) * charSize.X * size;
                             k = r;
     
                             // Nächste Position setzen
-                            lastWidth = (float)((xnch.Width / 2f) * charSize.X * size);
+                            lastWidth = (xnch.Width / 2f) * charSize.X * size;
                         }
                     }
                 }
@@ -216,8 +216,8 @@ namespace XNBase.Graphics
                 {
                     // Leading half of this glyph; the trailing half is added at the start of the
                     // next iteration.
-                    pos.X += (float)((font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size);
-                    lastWidth = (float)((font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size);
+                    pos.X += (font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size;
+                    lastWidth = (font.StdChars[((byte)text[k])].Width / 2f) * charSize.X * size;
                 }
             }
 

@@ -44,7 +44,6 @@ namespace XNBase.Graphics
             mWidth = width;
             mHeight = height;
             mNumChannels = numChannels;
-            mUseBackbufferSize = false;
         }
 
         public XNRenderTargetManager(int numChannels, int width, int height, SurfaceFormat format)
@@ -53,7 +52,6 @@ namespace XNBase.Graphics
             mWidth = width;
             mHeight = height;
             mNumChannels = numChannels;
-            mUseBackbufferSize = false;
             mFormat = format;
         }
 

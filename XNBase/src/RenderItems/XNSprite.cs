@@ -106,7 +106,7 @@ namespace XNBase.RenderItems
             mEffect.Parameters["xMinCoord"].SetValue(texMinSprite);
             mEffect.Parameters["xMaxCoord"].SetValue(texMaxSprite);
             
-            mEffect.Parameters["xColor"].SetValue((Vector4)mColor);
+            mEffect.Parameters["xColor"].SetValue(mColor);
             mEffect.Parameters["xSize"].SetValue(mSize);
 
             // Shift so that Center sits at the origin, rotate, then move to mPosition; this order
