@@ -78,7 +78,7 @@ namespace WaterSim
             
             #region XNA Window Event-Handlers
 
-            // Mouse.GetState reports coordinates relative to the render panel, which line 181
+            // Mouse.GetState reports coordinates relative to the render panel, which Update
             // relies on to normalize them.
             Mouse.WindowHandle = mRenderSurface.Handle;
 

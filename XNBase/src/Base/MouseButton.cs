@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Net;
 using Microsoft.Xna.Framework.Storage;
-using MGMouse = Microsoft.Xna.Framework.Input.Mouse;
 
 namespace XNBase.Base
 {
@@ -19,4 +18,4 @@ namespace XNBase.Base
         Right,
         Middle
     }
-} // namespace XNBase
+} // namespace XNBase.Base

@@ -7,8 +7,7 @@ namespace XNBase.Files
 {
     /// <summary>
     /// Binary reader/writer over a Stream that converts to and from the byte order in ByteOrdering.
-    /// The default is LittleEndian because it is the enum's zero value, unless that enum says
-    /// otherwise.
+    /// The default is BigEndian, the enum's zero value.
     /// </summary>
     public abstract class XNStream
     {
